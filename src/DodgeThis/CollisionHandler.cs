@@ -68,11 +68,11 @@ namespace DodgeThis
 
             // Plane contacts always count as FLOOR, so only the shape's type decides whether the
             // contact is kept.
-            toReturn.B = OBJTYPE.FLOOR;
+            toReturn.B = OBJTYPE.ARENAFACE;
             if (shape is CollisionDodgeBall)
             {
                 CollisionDodgeBall cdb= shape as CollisionDodgeBall;
-                toReturn.A = OBJTYPE.DB;
+                toReturn.A = OBJTYPE.DODGEBALL;
                 toReturn.A_Owner = cdb.Owner;
             }
             else if (shape is CollisionPlayer)
@@ -113,7 +113,7 @@ namespace DodgeThis
             if (x is CollisionDodgeBall)
             {
                 CollisionDodgeBall cdb= x as CollisionDodgeBall;
-                toReturn.A = OBJTYPE.DB;
+                toReturn.A = OBJTYPE.DODGEBALL;
                 toReturn.A_Owner = cdb.Owner;
             }
             else if (x is CollisionPlayer)
@@ -129,7 +129,7 @@ namespace DodgeThis
             if (y is CollisionDodgeBall)
             {
                 CollisionDodgeBall cdb = y as CollisionDodgeBall;
-                toReturn.B = OBJTYPE.DB;
+                toReturn.B = OBJTYPE.DODGEBALL;
                 toReturn.B_Owner = cdb.Owner;
             }
             else if (y is CollisionPlayer)

@@ -155,7 +155,7 @@ namespace DodgeThis
             {
                 // Uses real elapsed time rather than ElapsedGameTime. TimeLive follows wall-clock
                 // time even when fixed-step frames fall behind.
-                timeLive += gameTime.ElapsedRealTime;
+                timeLive += gameTime.ElapsedGameTime;
             }
             base.Update(gameTime);
             

@@ -1,4 +1,3 @@
-using AABB = BallsEngine.Collision.AABB;
 
 namespace DodgeThis
 {

@@ -251,7 +251,7 @@ namespace DodgeThis
                 }
                 // The clock counts down by real elapsed time. It only advances while this screen
                 // has focus, so pause and start screens do not consume match time.
-                matchLength -= gameTime.ElapsedRealTime;
+                matchLength -= gameTime.ElapsedGameTime;
                 time.Position = new Vector2(GraphicsEngine.DeviceManager.PreferredBackBufferWidth / 2 - 80,
                 ports[1].Y - 20);
                 time.Tint = Color.White;
@@ -604,10 +604,8 @@ namespace DodgeThis
             }
 
             // draws the glass of the arena
-            GraphicsEngine.Device.RenderState.AlphaBlendEnable = true;
-            GraphicsEngine.Device.RenderState.SourceBlend = Blend.SourceAlpha;
-            GraphicsEngine.Device.RenderState.DestinationBlend = Blend.One;
-            GraphicsEngine.Device.RenderState.BlendFunction = BlendFunction.Add;
+            GraphicsEngine.Device.BlendState = new BlendState { ColorSourceBlend = Blend.SourceAlpha, AlphaSourceBlend = Blend.SourceAlpha,
+                ColorDestinationBlend = Blend.One, AlphaDestinationBlend = Blend.One, ColorBlendFunction = BlendFunction.Add };
             GraphicsEngine.Device.Viewport = viewOne;
             if (options.Venue != "space")
             {
@@ -618,7 +616,7 @@ namespace DodgeThis
             {
                 glass.Render3D(cameraRed, gameTime);
             }
-            GraphicsEngine.Device.RenderState.AlphaBlendEnable = false;
+            GraphicsEngine.Device.BlendState = BlendState.Opaque;
             
             // draw the shared HUD items
             GraphicsEngine.Device.Viewport = viewDefault;
@@ -657,7 +655,7 @@ namespace DodgeThis
                 // Command slots used here and in UpdatePlayers: 0 idle; 1/2 walk/run forward; 3/4
                 // walk/run back; 5/6 walk/run left; 7/8 walk/run right; 9 dodge; 10 catch; 11
                 // block; 12 charge or throw; 18 previous player; 19 next player.
-                if (controlMode == ControlMode.Mouse)
+                if (controlMode == ControlMode.KeyboardMouse)
                 {
                     yaw = input.CurrentMouseState.X - input.LastMouseState.X;
                     pitch = input.CurrentMouseState.Y - input.LastMouseState.Y;
@@ -929,11 +927,11 @@ namespace DodgeThis
                 // With a full stick at sensitivity 30 over a 16 ms frame, that is 30 × 8.7e-5 ×
                 // 16, about 0.042 rad, or 2.4 degrees. Milliseconds is the 0–999 component of the
                 // elapsed time.
-                controlledPlayers[i].Yaw -= yaw * cameraRotationSpeed * gameTime.ElapsedRealTime.Milliseconds;
+                controlledPlayers[i].Yaw -= yaw * cameraRotationSpeed * gameTime.ElapsedGameTime.Milliseconds;
                 // Pitch is clamped to ±45 degrees so the camera cannot flip over the top or
                 // bottom.
                 cameras[i].Pitch = MathHelper.Clamp(cameras[i].Pitch +
-                    pitch * cameraRotationSpeed * gameTime.ElapsedRealTime.Milliseconds,
+                    pitch * cameraRotationSpeed * gameTime.ElapsedGameTime.Milliseconds,
                     -maxPitch, maxPitch);
 
                 // Rumble grows with the throw charge. The left motor has a floor of 0.12. At
@@ -1200,7 +1198,7 @@ namespace DodgeThis
                 if (p.Commands[1] == true)
                 {
                     Vector3 newPosition = p.Position + Vector3.Transform(Vector3.Forward,
-                        rotation) * cameraWalkSpeed * gameTime.ElapsedRealTime.Milliseconds;
+                        rotation) * cameraWalkSpeed * gameTime.ElapsedGameTime.Milliseconds;
                     // A move that would leave the player's half is dropped whole, not clipped to
                     // the edge.
                     if (PlayerWithinBounds(p, newPosition))
@@ -1213,7 +1211,7 @@ namespace DodgeThis
                 if (p.Commands[3] == true)
                 {
                     Vector3 newPosition = p.Position + Vector3.Transform(-Vector3.Forward,
-                        rotation) * cameraWalkSpeed * gameTime.ElapsedRealTime.Milliseconds;
+                        rotation) * cameraWalkSpeed * gameTime.ElapsedGameTime.Milliseconds;
                     if (PlayerWithinBounds(p, newPosition))
                     {
                         p.Position = newPosition;
@@ -1224,7 +1222,7 @@ namespace DodgeThis
                 if (p.Commands[5] == true)
                 {
                     Vector3 newPosition = p.Position + Vector3.Transform(-Vector3.Right,
-                        rotation) * cameraWalkSpeed * gameTime.ElapsedRealTime.Milliseconds;
+                        rotation) * cameraWalkSpeed * gameTime.ElapsedGameTime.Milliseconds;
                     if (PlayerWithinBounds(p, newPosition))
                     {
                         p.Position = newPosition;
@@ -1235,7 +1233,7 @@ namespace DodgeThis
                 if (p.Commands[7] == true)
                 {
                     Vector3 newPosition = p.Position + Vector3.Transform(Vector3.Right,
-                        rotation) * cameraWalkSpeed * gameTime.ElapsedRealTime.Milliseconds;
+                        rotation) * cameraWalkSpeed * gameTime.ElapsedGameTime.Milliseconds;
                     if (PlayerWithinBounds(p, newPosition))
                     {
                         p.Position = newPosition;
@@ -1246,7 +1244,7 @@ namespace DodgeThis
                 if (p.Commands[2] == true)
                 {
                     Vector3 newPosition = p.Position + Vector3.Transform(Vector3.Forward,
-                        rotation) * cameraRunSpeed * gameTime.ElapsedRealTime.Milliseconds;
+                        rotation) * cameraRunSpeed * gameTime.ElapsedGameTime.Milliseconds;
                     if (PlayerWithinBounds(p, newPosition))
                     {
                         p.Position = newPosition;
@@ -1257,7 +1255,7 @@ namespace DodgeThis
                 if (p.Commands[4] == true)
                 {
                     Vector3 newPosition = p.Position + Vector3.Transform(-Vector3.Forward,
-                        rotation) * cameraRunSpeed * gameTime.ElapsedRealTime.Milliseconds;
+                        rotation) * cameraRunSpeed * gameTime.ElapsedGameTime.Milliseconds;
                     if (PlayerWithinBounds(p, newPosition))
                     {
                         p.Position = newPosition;
@@ -1268,7 +1266,7 @@ namespace DodgeThis
                 if (p.Commands[6] == true)
                 {
                     Vector3 newPosition = p.Position + Vector3.Transform(-Vector3.Right,
-                        rotation) * cameraRunSpeed * gameTime.ElapsedRealTime.Milliseconds;
+                        rotation) * cameraRunSpeed * gameTime.ElapsedGameTime.Milliseconds;
                     if (PlayerWithinBounds(p, newPosition))
                     {
                         p.Position = newPosition;
@@ -1279,7 +1277,7 @@ namespace DodgeThis
                 if (p.Commands[8] == true)
                 {
                     Vector3 newPosition = p.Position + Vector3.Transform(Vector3.Right,
-                        rotation) * cameraRunSpeed * gameTime.ElapsedRealTime.Milliseconds;
+                        rotation) * cameraRunSpeed * gameTime.ElapsedGameTime.Milliseconds;
                     if (PlayerWithinBounds(p, newPosition))
                     {
                         p.Position = newPosition;
@@ -1323,7 +1321,7 @@ namespace DodgeThis
                 {
                     Vector3 newPosition = p.Position + Vector3.Transform(
                         -Vector3.Right, rotation) *
-                        cameraDodgeSpeed * gameTime.ElapsedRealTime.Milliseconds;
+                        cameraDodgeSpeed * gameTime.ElapsedGameTime.Milliseconds;
                     if (PlayerWithinBounds(p, newPosition))
                     {
                         p.Position = newPosition;
@@ -1333,7 +1331,7 @@ namespace DodgeThis
                 {
                     Vector3 newPosition = p.Position + Vector3.Transform(
                         Vector3.Right, rotation) *
-                        cameraDodgeSpeed * gameTime.ElapsedRealTime.Milliseconds;
+                        cameraDodgeSpeed * gameTime.ElapsedGameTime.Milliseconds;
                     if (PlayerWithinBounds(p, newPosition))
                     {
                         p.Position = newPosition;
@@ -1407,6 +1405,7 @@ namespace DodgeThis
                             thrown = Vector3.Transform(Vector3.Forward, rotation) 
                                 + Vector3.Up / 10;
                         }
+                        ball.CollisionSphere.RigidBody.SetEnabled(true);
                         ball.Live = true;
                         ball.LastThrownBy = p;
                         // The impulse is thrown × (70 × charge + 3000). A zero-charge throw gets

@@ -6,7 +6,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using BallsEngine.Graphics;
@@ -565,7 +564,7 @@ namespace DodgeThis
                 // This uses the 0–999 millisecond component of the frame time. Charge therefore
                 // grows about 1 per 30 ms and reaches the clamp of 100 after roughly 3000 ms of
                 // charging. At 16 ms frames that is about 0.53 per frame.
-                Charge += gameTime.ElapsedRealTime.Milliseconds / 30f;
+                Charge += gameTime.ElapsedGameTime.Milliseconds / 30f;
                 Charge = MathHelper.Clamp(Charge, 0f, 100f);
             }
             #endregion
@@ -574,7 +573,7 @@ namespace DodgeThis
             {
                 // The catch window counts down in real time. It is clamped to zero so a later
                 // Catch starts from a clean value.
-                CatchTimeRemaining -= gameTime.ElapsedRealTime;
+                CatchTimeRemaining -= gameTime.ElapsedGameTime;
                 if (CatchTimeRemaining <= TimeSpan.Zero)
                 {
                     IsCatching = false;
@@ -584,7 +583,7 @@ namespace DodgeThis
 
             // The cooldown clock runs every frame, whether or not a catch is active. It is
             // measured from the start of the last catch.
-            TimeSinceLastCatch += gameTime.ElapsedRealTime;
+            TimeSinceLastCatch += gameTime.ElapsedGameTime;
             #endregion
 
             for (int i = 0; i < Commands.Length; i++)

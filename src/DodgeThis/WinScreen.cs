@@ -151,7 +151,7 @@ namespace DodgeThis
         /// <param name="gameTime"></param>
         public override void Draw(GameTime gameTime)
         {
-            ScreenManager.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+            ScreenManager.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             //fade the background
             int color = TransitionAlpha * 4 / 5;
@@ -160,7 +160,7 @@ namespace DodgeThis
             // screen with alpha 255 draws at 204, so the game behind stays faintly visible.
             ScreenManager.SpriteBatch.Draw(background, 
                 new Rectangle(0, 0, GraphicsEngine.Width, GraphicsEngine.Height), 
-                new Color(255, 255, 255, (byte)color));
+                new Color((byte)255, (byte)255, (byte)255, (byte)color));
 
             ScreenManager.SpriteBatch.End();
 

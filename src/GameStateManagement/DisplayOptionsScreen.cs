@@ -1,5 +1,4 @@
-using DodgeThis.Input;
-using BallsEngine.Input;
+using BallsEngine.Graphics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
@@ -112,6 +111,7 @@ namespace GameStateManagement
             options.Resolution = resolution;
             options.FullScreen = fullScreen;
             options.Save();
+            options.ApplyDisplay(GraphicsEngine.DeviceManager);
         }
 
         /// <summary>

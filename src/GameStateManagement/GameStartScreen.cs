@@ -2,7 +2,6 @@
 
 using System;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using BallsEngine.Audio;
 using BallsEngine.Graphics;
@@ -69,7 +68,7 @@ namespace GameStateManagement
 
         public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
         {
-            sinceLastNumber += gameTime.ElapsedRealTime;
+            sinceLastNumber += gameTime.ElapsedGameTime;
             countdown.Update(gameTime);
 
             // The number shrinks linearly over its second. For example, at 0.25 s the scale is

@@ -11,12 +11,16 @@ namespace GameStateManagement
     {
         Sprite controlScheme;
         
-        public HowMenuScreen()
+        public HowMenuScreen() : this("How")
+        {
+        }
+
+        protected HowMenuScreen(string picture)
         {
             
             MenuEntries.Add("Back");
             // A single frame makes the animation a still image.
-            AnimationFrame howFrame = new AnimationFrame("How", 100);
+            AnimationFrame howFrame = new AnimationFrame(picture, 100);
             
             Animation theImage = new Animation();
             

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using BallsEngine.Events;
 using BallsEngine.Graphics;
 #endregion
 

@@ -2,7 +2,6 @@
 
 using System;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using BallsEngine.Audio;
 
@@ -123,7 +122,7 @@ namespace GameStateManagement
                                                           (int)textSize.Y + 32);
 
             // The box and the text share the transition alpha, so they fade in and out together.
-            Color color = new Color(255, 255, 255, TransitionAlpha);
+            Color color = new Color((byte)255, (byte)255, (byte)255, TransitionAlpha);
 
             ScreenManager.SpriteBatch.Begin();
 
