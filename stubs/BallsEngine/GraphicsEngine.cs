@@ -37,7 +37,22 @@ namespace BallsEngine.Graphics
         {
             Game = game;
             DeviceManager = deviceManager;
-            ContentPipeline = new ContentManager(game.Services, AppContext.BaseDirectory);
+            ContentPipeline = new WindowsPathContentManager(game.Services, AppContext.BaseDirectory);
+        }
+
+        /// <summary>
+        /// Takes the game's Windows asset names ("Content\Sprites\ChargeBar") on any system.
+        /// </summary>
+        class WindowsPathContentManager : ContentManager
+        {
+            public WindowsPathContentManager(IServiceProvider services, string root) : base(services, root)
+            {
+            }
+
+            public override T Load<T>(string assetName)
+            {
+                return base.Load<T>(assetName.Replace('\\', '/'));
+            }
         }
 
         /// <summary>
