@@ -43,10 +43,14 @@ namespace DodgeThis.Tests
         public void Run(int frames)
         {
             for (int i = 0; i < frames; i++)
-            {
-                SoundEngine.Update();
-                Screens.Update(Frame());
-            }
+                Tick(Frame());
+        }
+
+        void Tick(GameTime time)
+        {
+            SoundEngine.Update();
+            Screens.Update(time);
+            Screens.Draw(time);
         }
 
         /// <summary>
@@ -57,8 +61,7 @@ namespace DodgeThis.Tests
             for (int i = 0; i < frames; i++)
             {
                 GameTime time = Frame();
-                SoundEngine.Update();
-                Screens.Update(time);
+                Tick(time);
                 screen.HandleInput(time, input);
             }
         }
