@@ -153,8 +153,7 @@ namespace DodgeThis
 
             if (live)
             {
-                // Uses real elapsed time rather than ElapsedGameTime. TimeLive follows wall-clock
-                // time even when fixed-step frames fall behind.
+                // TimeLive counts the game's elapsed time while the ball is live.
                 timeLive += gameTime.ElapsedGameTime;
             }
             base.Update(gameTime);

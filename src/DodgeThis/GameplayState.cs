@@ -249,7 +249,7 @@ namespace DodgeThis
                     ScreenManager.AddScreen(new GameStartScreen());
                     gameStarted = true;
                 }
-                // The clock counts down by real elapsed time. It only advances while this screen
+                // The clock counts down by elapsed game time. It only advances while this screen
                 // has focus, so pause and start screens do not consume match time.
                 matchLength -= gameTime.ElapsedGameTime;
                 time.Position = new Vector2(GraphicsEngine.DeviceManager.PreferredBackBufferWidth / 2 - 80,
@@ -1405,6 +1405,7 @@ namespace DodgeThis
                             thrown = Vector3.Transform(Vector3.Forward, rotation) 
                                 + Vector3.Up / 10;
                         }
+                        // MoveBall leaves the body switched off; switch it on so the ball flies.
                         ball.CollisionSphere.RigidBody.SetEnabled(true);
                         ball.Live = true;
                         ball.LastThrownBy = p;

@@ -31,7 +31,7 @@ namespace DodgeThis
 
         static string FilePath
         {
-            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "DodgeThis", "options.xml"); }
+            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create), "DodgeThis", "options.xml"); }
         }
 
         /// <summary>

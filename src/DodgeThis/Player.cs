@@ -571,7 +571,7 @@ namespace DodgeThis
             #region Catching
             if (IsCatching)
             {
-                // The catch window counts down in real time. It is clamped to zero so a later
+                // The catch window counts down in game time. It is clamped to zero so a later
                 // Catch starts from a clean value.
                 CatchTimeRemaining -= gameTime.ElapsedGameTime;
                 if (CatchTimeRemaining <= TimeSpan.Zero)

@@ -26,11 +26,6 @@ namespace BallsEngine.Graphics
             get { return Vector3.Transform(Vector3.Forward, Matrix.CreateRotationX(Pitch) * Matrix.CreateRotationY(Yaw)); }
         }
 
-        public Matrix View
-        {
-            get { return Matrix.CreateLookAt(Position, Position + Forward, Vector3.Up); }
-        }
-
         public void Update(GameTime gameTime)
         {
         }

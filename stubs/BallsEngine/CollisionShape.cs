@@ -48,7 +48,6 @@ namespace BallsEngine.Physics3D
     /// </summary>
     public class CollisionPlane
     {
-        public Vector3 Normal = Vector3.Up;
     }
 
     /// <summary>

@@ -66,6 +66,15 @@ namespace DodgeThis.Tests
             }
         }
 
+        /// <summary>
+        /// One frame's input to the screen, then the frames its transition takes.
+        /// </summary>
+        internal void Press(GameScreen screen, InputState input)
+        {
+            screen.HandleInput(Frame(), input);
+            Run(40);
+        }
+
         internal void Reset(params GameScreen[] screens)
         {
             foreach (GameScreen screen in Screens.GetScreens())

@@ -20,12 +20,6 @@ namespace DodgeThis.Tests
             this.game = game;
         }
 
-        void Press(GameScreen screen, InputState input)
-        {
-            screen.HandleInput(game.Frame(), input);
-            game.Run(40);
-        }
-
         [Fact]
         public void MainMenuEntriesOpenTheirScreensAndTheHighlightWraps()
         {
@@ -35,20 +29,20 @@ namespace DodgeThis.Tests
 
             // Five downs from Play Game wrap round to Options.
             for (int i = 0; i < 5; i++)
-                Press(menu, GameFixture.Keys(Keys.Down));
-            Press(menu, GameFixture.Keys(Keys.Enter));
+                game.Press(menu, GameFixture.Keys(Keys.Down));
+            game.Press(menu, GameFixture.Keys(Keys.Enter));
             Assert.IsType<OptionsMenuScreen>(game.Screens.GetScreens().Last());
 
             game.Reset(new BackgroundScreen(), menu = new MainMenuScreen());
             game.Run(40);
-            Press(menu, GameFixture.Pad(PlayerIndex.Two, Buttons.DPadUp));
-            Press(menu, GameFixture.Pad(PlayerIndex.Two, Buttons.DPadUp));
-            Press(menu, GameFixture.Pad(PlayerIndex.One, Buttons.A));
+            game.Press(menu, GameFixture.Pad(PlayerIndex.Two, Buttons.DPadUp));
+            game.Press(menu, GameFixture.Pad(PlayerIndex.Two, Buttons.DPadUp));
+            game.Press(menu, GameFixture.Pad(PlayerIndex.One, Buttons.A));
             Assert.IsType<InstructionsMenuScreen>(game.Screens.GetScreens().Last());
 
             game.Reset(new BackgroundScreen(), menu = new MainMenuScreen());
             game.Run(40);
-            Press(menu, GameFixture.Keys(Keys.Space));
+            game.Press(menu, GameFixture.Keys(Keys.Space));
             Assert.Equal(new[] { "LoadingScreen" }, game.Screens.GetScreens().Select(s => s.GetType().Name));
         }
 
@@ -61,13 +55,13 @@ namespace DodgeThis.Tests
             game.Run(40);
 
             // Players a team wraps from 5 to 1; two downs reach the match length, 3 becomes 4.
-            Press(menu, GameFixture.Keys(Keys.Enter));
-            Press(menu, GameFixture.Keys(Keys.Down));
-            Press(menu, GameFixture.Keys(Keys.Down));
-            Press(menu, GameFixture.Keys(Keys.Enter));
-            Press(menu, GameFixture.Keys(Keys.Down));
-            Press(menu, GameFixture.Keys(Keys.Enter));
-            Press(menu, GameFixture.Keys(Keys.Escape));
+            game.Press(menu, GameFixture.Keys(Keys.Enter));
+            game.Press(menu, GameFixture.Keys(Keys.Down));
+            game.Press(menu, GameFixture.Keys(Keys.Down));
+            game.Press(menu, GameFixture.Keys(Keys.Enter));
+            game.Press(menu, GameFixture.Keys(Keys.Down));
+            game.Press(menu, GameFixture.Keys(Keys.Enter));
+            game.Press(menu, GameFixture.Keys(Keys.Escape));
 
             Options saved = new Options();
             saved.Load();
@@ -90,10 +84,10 @@ namespace DodgeThis.Tests
             game.Reset(screen);
             game.Run(10);
 
-            Press(screen, GameFixture.Keys(Keys.Enter));
-            Press(screen, GameFixture.Keys(Keys.Down));
-            Press(screen, GameFixture.Keys(Keys.Down));
-            Press(screen, GameFixture.Keys(Keys.Enter));
+            game.Press(screen, GameFixture.Keys(Keys.Enter));
+            game.Press(screen, GameFixture.Keys(Keys.Down));
+            game.Press(screen, GameFixture.Keys(Keys.Down));
+            game.Press(screen, GameFixture.Keys(Keys.Enter));
 
             Assert.Equal(1024, GraphicsEngine.Width);
             Assert.Equal(768, GraphicsEngine.Height);
@@ -103,9 +97,9 @@ namespace DodgeThis.Tests
 
             // Past the last resolution the cycle wraps to the first.
             game.Reset(screen = new DisplayOptionsScreen());
-            Press(screen, GameFixture.Keys(Keys.Enter));
-            Press(screen, GameFixture.Keys(Keys.Enter));
-            Press(screen, GameFixture.Keys(Keys.Escape));
+            game.Press(screen, GameFixture.Keys(Keys.Enter));
+            game.Press(screen, GameFixture.Keys(Keys.Enter));
+            game.Press(screen, GameFixture.Keys(Keys.Escape));
             Assert.Equal(640, GraphicsEngine.Width);
             GameFixture.SaveOptions(o => { });
             new Options().ApplyDisplay(GraphicsEngine.DeviceManager);
@@ -124,17 +118,17 @@ namespace DodgeThis.Tests
             game.Reset(menu);
             game.Run(40);
 
-            Press(menu, GameFixture.Keys(Keys.Enter));
+            game.Press(menu, GameFixture.Keys(Keys.Enter));
             ControlsMenuScreen controls = Assert.IsType<ControlsMenuScreen>(game.Screens.GetScreens().Last());
             Assert.Equal("Controls", Picture(controls));
-            Press(controls, GameFixture.Keys(Keys.Enter));
+            game.Press(controls, GameFixture.Keys(Keys.Enter));
             Assert.Same(menu, game.Screens.GetScreens().Last());
 
-            Press(menu, GameFixture.Keys(Keys.Down));
-            Press(menu, GameFixture.Keys(Keys.Enter));
+            game.Press(menu, GameFixture.Keys(Keys.Down));
+            game.Press(menu, GameFixture.Keys(Keys.Enter));
             HowMenuScreen how = Assert.IsType<HowMenuScreen>(game.Screens.GetScreens().Last());
             Assert.Equal("How", Picture(how));
-            Press(how, GameFixture.Keys(Keys.Escape));
+            game.Press(how, GameFixture.Keys(Keys.Escape));
             Assert.Same(menu, game.Screens.GetScreens().Last());
         }
     }

@@ -21,12 +21,6 @@ namespace DodgeThis.Tests
             this.game = game;
         }
 
-        void Press(GameScreen screen, InputState input)
-        {
-            screen.HandleInput(game.Frame(), input);
-            game.Run(40);
-        }
-
         static TimeSpan Clock(GameplayState match)
         {
             return GameFixture.Get<TimeSpan>(match, "matchLength");
@@ -42,13 +36,13 @@ namespace DodgeThis.Tests
         {
             GameFixture.SaveOptions(o => o.NumberOfPlayers = 1);
             GameplayState match = game.StartMatch();
-            Press(match, GameFixture.Pad(PlayerIndex.Two, Buttons.Start));
+            game.Press(match, GameFixture.Pad(PlayerIndex.Two, Buttons.Start));
             PauseMenuScreen pause = game.Top<PauseMenuScreen>();
             TimeSpan clock = Clock(match);
             game.Run(60);
             Assert.Equal(clock, Clock(match));
 
-            Press(pause, GameFixture.Pad(PlayerIndex.One, Buttons.A));
+            game.Press(pause, GameFixture.Pad(PlayerIndex.One, Buttons.A));
             Assert.Equal(new[] { "GameplayState" }, ScreenNames());
             Assert.True(Clock(match) < clock);
         }
@@ -59,17 +53,17 @@ namespace DodgeThis.Tests
             GameFixture.SaveOptions(o => { o.NumberOfPlayers = 1; o.MusicEnabled = true; });
             GameplayState match = game.StartMatch();
             Cue theme = GameFixture.Get<List<Cue>>(match, "sounds").Single();
-            Press(match, GameFixture.Keys(Keys.Escape));
+            game.Press(match, GameFixture.Keys(Keys.Escape));
             PauseMenuScreen pause = game.Top<PauseMenuScreen>();
-            Press(pause, GameFixture.Keys(Keys.Down));
-            Press(pause, GameFixture.Keys(Keys.Enter));
+            game.Press(pause, GameFixture.Keys(Keys.Down));
+            game.Press(pause, GameFixture.Keys(Keys.Enter));
 
             // B keeps the pause menu.
-            Press(game.Top<MessageBoxScreen>(), GameFixture.Pad(PlayerIndex.One, Buttons.B));
+            game.Press(game.Top<MessageBoxScreen>(), GameFixture.Pad(PlayerIndex.One, Buttons.B));
             Assert.Equal(new[] { "GameplayState", "PauseMenuScreen" }, ScreenNames());
 
-            Press(pause, GameFixture.Keys(Keys.Enter));
-            Press(game.Top<MessageBoxScreen>(), GameFixture.Pad(PlayerIndex.One, Buttons.A));
+            game.Press(pause, GameFixture.Keys(Keys.Enter));
+            game.Press(game.Top<MessageBoxScreen>(), GameFixture.Pad(PlayerIndex.One, Buttons.A));
             game.Run(40);
             Assert.Equal(new[] { "BackgroundScreen", "MainMenuScreen" }, ScreenNames());
             Assert.True(theme.IsStopped);
@@ -115,12 +109,12 @@ namespace DodgeThis.Tests
             WinScreen win = game.Top<WinScreen>();
 
             // Selections in its first two seconds are ignored.
-            Press(win, GameFixture.Keys(Keys.Enter));
+            game.Press(win, GameFixture.Keys(Keys.Enter));
             Assert.Same(win, game.Top<WinScreen>());
 
             GameFixture.Set(win, "startTime", DateTime.Now.AddSeconds(-3));
             // The match takes two seconds to go off before the next one opens.
-            Press(win, GameFixture.Keys(Keys.Enter));
+            game.Press(win, GameFixture.Keys(Keys.Enter));
             game.Run(140);
             GameplayState again = game.Top<GameplayState>();
             Assert.NotSame(first, again);
@@ -129,8 +123,8 @@ namespace DodgeThis.Tests
             Winner(0, 1, TimeSpan.FromMinutes(1));
             win = game.Top<WinScreen>();
             GameFixture.Set(win, "startTime", DateTime.Now.AddSeconds(-3));
-            Press(win, GameFixture.Keys(Keys.Down));
-            Press(win, GameFixture.Keys(Keys.Enter));
+            game.Press(win, GameFixture.Keys(Keys.Down));
+            game.Press(win, GameFixture.Keys(Keys.Enter));
             game.Run(140);
             Assert.Equal(new[] { "BackgroundScreen", "MainMenuScreen" }, ScreenNames());
         }
