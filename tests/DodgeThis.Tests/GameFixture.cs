@@ -21,6 +21,10 @@ namespace DodgeThis.Tests
 
         internal readonly DodgeThisGame Game;
         internal readonly ScreenManager Screens;
+        /// <summary>
+        /// What the game showed when it started.
+        /// </summary>
+        internal readonly string[] FirstScreens;
         TimeSpan total;
 
         public GameFixture()
@@ -29,6 +33,7 @@ namespace DodgeThis.Tests
             Game = new DodgeThisGame();
             Game.RunOneFrame();
             Screens = Game.Components.OfType<ScreenManager>().Single();
+            FirstScreens = Screens.GetScreens().Select(s => s.GetType().Name).ToArray();
         }
 
         public GameTime Frame()

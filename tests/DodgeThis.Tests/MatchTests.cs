@@ -1,8 +1,11 @@
 using System.Collections.Generic;
+using System.Threading;
+using BallsEngine.GameObjects2D;
 using BallsEngine.Graphics;
 using DodgeThis;
 using GameStateManagement;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -21,6 +24,44 @@ namespace DodgeThis.Tests
         static InputState Stick(Vector2 left, Vector2 right, params Buttons[] buttons)
         {
             return GameFixture.Pad(PlayerIndex.One, new GamePadState(left, right, 0, 0, buttons));
+        }
+
+        [Fact]
+        public void PlayGameWaitsForAOnPadOneThenCountsDownToTheMatch()
+        {
+            GameFixture.SaveOptions(o => o.MusicEnabled = true);
+            MainMenuScreen menu = new MainMenuScreen();
+            game.Reset(new BackgroundScreen(), menu);
+            game.Run(40);
+            Cue menuMusic = GameFixture.Get<Cue>(menu, "backgroundMusic");
+            Assert.Equal("endgame", menuMusic.Name);
+
+            game.Press(menu, GameFixture.Keys(Keys.Enter));
+            game.Run(60);
+            LoadingScreen loading = game.Top<LoadingScreen>();
+            Assert.Equal(new[] { loading }, game.Screens.GetScreens());
+
+            // A counts once the loading screen's short delay is over; the menu music stops then.
+            Thread.Sleep(300);
+            game.Run(2, loading, GameFixture.Pad(PlayerIndex.One, Buttons.A));
+            game.Run(1);
+            Assert.True(menuMusic.IsStopped);
+            GameplayState match = game.Top<GameplayState>();
+            GameStartScreen countdown = game.Top<GameStartScreen>();
+            Assert.NotNull(countdown);
+
+            List<string> shown = new List<string>();
+            for (int i = 0; i < 300; i++)
+            {
+                Sprite number = GameFixture.Get<Sprite>(countdown, "countdown");
+                if (!shown.Contains(number.CurrentState))
+                    shown.Add(number.CurrentState);
+                game.Run(1);
+            }
+            Assert.Equal(new[] { "three", "two", "one", "go" }, shown);
+            Assert.Null(game.Top<GameStartScreen>());
+            // The clock starts once the countdown is gone.
+            Assert.True(GameFixture.Get<System.TimeSpan>(match, "matchLength") > new System.TimeSpan(0, 2, 58));
         }
 
         [Fact]
@@ -81,6 +122,33 @@ namespace DodgeThis.Tests
             game.Run(1);
             Assert.Same(blue[0], controlled[0]);
             Assert.Same(camera, blue[0].AttachedCamera);
+        }
+
+        [Fact]
+        public void YCyclesTheTeamsAIModeAndTheHudShowsItWithTheTeamAndTheBall()
+        {
+            GameFixture.SaveOptions(o => o.NumberOfPlayers = 2);
+            GameplayState match = game.StartMatch();
+            AI red = GameFixture.Get<AI[]>(match, "smarts")[1];
+            HUD redHud = GameFixture.Get<HUD[]>(match, "huds")[1];
+            List<Player> redTeam = GameFixture.Get<List<Player>>(match, "teamRed");
+            redTeam[1].whichTarget = 0;
+
+            game.Run(1, match, GameFixture.Pad(PlayerIndex.Two, Buttons.Y));
+            Assert.Equal(Mode.Defend, red.AImode);
+            Assert.Equal(2, redHud.mode);
+            Assert.Equal(-1, redTeam[1].whichTarget);
+            game.Run(1);
+            game.Run(1, match, GameFixture.Pad(PlayerIndex.Two, Buttons.Y));
+            Assert.Equal(Mode.Attack, red.AImode);
+            Assert.Equal(0, redHud.mode);
+
+            redTeam[1].IsPlaying = false;
+            redTeam[0].PickUpBall(GameFixture.Get<List<Dodgeball>>(match, "balls")[0]);
+            game.Run(2);
+            Sprite[] icons = GameFixture.Get<Sprite[]>(redHud, "playersOnTeam");
+            Assert.Equal(new[] { "active", "inactive" }, new[] { icons[0].CurrentState, icons[1].CurrentState });
+            Assert.True(GameFixture.Get<bool>(redHud, "hasBall"));
         }
 
         [Fact]

@@ -23,6 +23,7 @@ namespace DodgeThis.Tests
         [Fact]
         public void MainMenuEntriesOpenTheirScreensAndTheHighlightWraps()
         {
+            Assert.Equal(new[] { "BackgroundScreen", "MainMenuScreen" }, game.FirstScreens);
             game.Reset(new BackgroundScreen(), new MainMenuScreen());
             game.Run(40);
             MainMenuScreen menu = game.Top<MainMenuScreen>();
@@ -44,6 +45,14 @@ namespace DodgeThis.Tests
             game.Run(40);
             game.Press(menu, GameFixture.Keys(Keys.Space));
             Assert.Equal(new[] { "LoadingScreen" }, game.Screens.GetScreens().Select(s => s.GetType().Name));
+
+            // Up from Play Game wraps to Exit, which quits.
+            game.Reset(new BackgroundScreen(), menu = new MainMenuScreen());
+            game.Run(40);
+            game.Press(menu, GameFixture.Keys(Keys.Up));
+            game.Press(menu, GameFixture.Keys(Keys.Enter));
+            Assert.True(GameFixture.Get<bool>(game.Game, "_shouldExit"));
+            GameFixture.Set(game.Game, "_shouldExit", false);
         }
 
         [Fact]

@@ -69,13 +69,15 @@ namespace DodgeThis.Tests
             Assert.True(theme.IsStopped);
         }
 
+        GameplayState lastMatch;
+
         /// <summary>
         /// The win screen that opens when a match ends with these players still in.
         /// </summary>
         string Winner(int bluePlaying, int redPlaying, TimeSpan clock)
         {
             GameFixture.SaveOptions(o => o.NumberOfPlayers = 3);
-            GameplayState match = game.StartMatch();
+            GameplayState match = lastMatch = game.StartMatch();
             foreach (AI ai in GameFixture.Get<AI[]>(match, "smarts"))
                 ai.SetDefend();
             List<Player> blue = GameFixture.Get<List<Player>>(match, "teamBlue");
@@ -94,7 +96,9 @@ namespace DodgeThis.Tests
         [Fact]
         public void WhenTimeRunsOutMorePlayersInWinsAndEqualIsATie()
         {
-            Assert.Null(Winner(2, 1, TimeSpan.FromMinutes(1)));
+            // Under ten seconds left the clock turns red.
+            Assert.Null(Winner(2, 1, TimeSpan.FromSeconds(9)));
+            Assert.Equal(Color.Red, GameFixture.Get<BallsEngine.Graphics.Font>(lastMatch, "time").Tint);
             Assert.Equal("Content/Sprites/blueWinScreen", Winner(2, 1, TimeSpan.FromMilliseconds(10)));
             Assert.Equal("Content/Sprites/redWinScreen", Winner(1, 3, TimeSpan.FromMilliseconds(10)));
             Assert.Equal("Content/Sprites/tieWinScreen", Winner(2, 2, TimeSpan.FromMilliseconds(10)));

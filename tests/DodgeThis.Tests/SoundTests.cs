@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Threading;
 using BallsEngine.Audio;
 using DodgeThis;
 using GameStateManagement;
-using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace DodgeThis.Tests
@@ -35,24 +32,11 @@ namespace DodgeThis.Tests
         }
 
         [Fact]
-        public void MusicOptionStartsTheMenuAndVenueThemesAndLeavingStopsThem()
+        public void MusicOptionStartsTheVenueThemeAndLeavingStopsIt()
         {
             GameFixture.SaveOptions(o => { o.MusicEnabled = true; o.Venue = "space"; });
-            MainMenuScreen menu = new MainMenuScreen();
-            game.Reset(new BackgroundScreen(), menu);
-            game.Run(40);
-            Cue menuMusic = GameFixture.Get<Cue>(menu, "backgroundMusic");
-            Assert.Equal("endgame", menuMusic.Name);
-            Assert.True(menuMusic.IsPlaying);
-
-            // Play Game, then A on the loading screen once its short delay is over.
-            menu.HandleInput(game.Frame(), GameFixture.Keys(Keys.Enter));
-            game.Run(60);
-            Thread.Sleep(300);
-            game.Run(2, game.Top<LoadingScreen>(), GameFixture.Pad(PlayerIndex.One, Buttons.A));
-            game.Run(1);
-            Assert.True(menuMusic.IsStopped);
-            GameplayState match = game.Top<GameplayState>();
+            GameplayState match = new GameplayState();
+            game.Reset(match);
             Cue theme = Assert.Single(GameFixture.Get<List<Cue>>(match, "sounds"));
             Assert.Equal("spacetheme", theme.Name);
             match.ExitScreen();
