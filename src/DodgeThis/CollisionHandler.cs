@@ -66,8 +66,8 @@ namespace DodgeThis
             // Also do this for typeA to find out which element of the collision the callback is hitting
             GameCollision toReturn = new GameCollision();
 
-            // Plane contacts always count as FLOOR, so only the shape's type decides whether the
-            // contact is kept.
+            // Plane contacts always count as ARENAFACE (the floor), so only the shape's type decides
+            // whether the contact is kept.
             toReturn.B = OBJTYPE.ARENAFACE;
             if (shape is CollisionDodgeBall)
             {
