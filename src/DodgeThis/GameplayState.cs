@@ -77,6 +77,9 @@ namespace DodgeThis
 
         Object3D[] indicators;
 
+        static readonly BlendState glassBlend = new BlendState { ColorSourceBlend = Blend.SourceAlpha, AlphaSourceBlend = Blend.SourceAlpha,
+            ColorDestinationBlend = Blend.One, AlphaDestinationBlend = Blend.One, ColorBlendFunction = BlendFunction.Add };
+
         public GameplayState()
         {
             options = new Options();
@@ -604,8 +607,7 @@ namespace DodgeThis
             }
 
             // draws the glass of the arena
-            GraphicsEngine.Device.BlendState = new BlendState { ColorSourceBlend = Blend.SourceAlpha, AlphaSourceBlend = Blend.SourceAlpha,
-                ColorDestinationBlend = Blend.One, AlphaDestinationBlend = Blend.One, ColorBlendFunction = BlendFunction.Add };
+            GraphicsEngine.Device.BlendState = glassBlend;
             GraphicsEngine.Device.Viewport = viewOne;
             if (options.Venue != "space")
             {

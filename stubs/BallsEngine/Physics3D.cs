@@ -46,8 +46,7 @@ namespace BallsEngine.Physics3D
             body.Body = world.CreateRigidBody();
             body.Body.AddShape(shape.CreateShape());
             body.Body.Tag = shape;
-            body.Body.Position = RigidBody.ToJitter(body.Position);
-            body.MarkHanded();
+            body.HandOnFirst();
             bodies.Add(body);
         }
 

@@ -102,7 +102,6 @@ namespace BallsEngine.Physics3D
             Body.Friction = Friction;
             Body.Restitution = Microsoft.Xna.Framework.MathHelper.Clamp(Restitution, 0f, 1f);
             Body.Damping = (1f - (float)Math.Pow(LinearDamping, step), 1f - (float)Math.Pow(AngularDamping, step));
-            Body.SetMassInertia(JSymmetricMatrix.CreateScale(inertiaTensor.M11, inertiaTensor.M22, inertiaTensor.M33), Mass, false);
             if (Moving)
             {
                 Body.Velocity = ToJitter(Velocity);
@@ -124,8 +123,13 @@ namespace BallsEngine.Physics3D
             Orientation = handedOrientation = new Quaternion(q.X, q.Y, q.Z, q.W);
         }
 
-        internal void MarkHanded()
+        /// <summary>
+        /// Gives a new Jitter2 body this body's place, mass and inertia.
+        /// </summary>
+        internal void HandOnFirst()
         {
+            Body.Position = ToJitter(Position);
+            Body.SetMassInertia(JSymmetricMatrix.CreateScale(inertiaTensor.M11, inertiaTensor.M22, inertiaTensor.M33), Mass, false);
             handedPosition = Position;
             handedOrientation = Orientation;
         }
