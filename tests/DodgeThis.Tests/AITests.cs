@@ -55,9 +55,7 @@ namespace DodgeThis.Tests
         Dodgeball ThrowAt(Player target, Dodgeball ball)
         {
             Vector3 start = target.Position + new Vector3(150, 33, 0);
-            ball.MoveBall(start);
-            ball.CollisionSphere.RigidBody.SetEnabled(true);
-            ball.CollisionSphere.RigidBody.Velocity = new Vector3(-600, 0, 0);
+            GameFixture.Launch(ball, start, new Vector3(-600, 0, 0));
             ball.Live = true;
             ball.LastThrownBy = blue[0];
             return ball;
@@ -80,8 +78,7 @@ namespace DodgeThis.Tests
 
             // Just after a catch it can't catch again: empty-handed, it dodges.
             red[1].ReleaseBall();
-            ball.MoveBall(new Vector3(-100, 4, 150));
-            ball.CollisionSphere.RigidBody.SetEnabled(true);
+            GameFixture.Launch(ball, new Vector3(-100, 4, 150), Vector3.Zero);
             blue[0].IsPlaying = true;
             ThrowAt(red[1], balls[1]);
             bool dodged = false;

@@ -93,9 +93,7 @@ namespace DodgeThis.Tests
         {
             Start(1);
             Dodgeball ball = balls[2];
-            ball.MoveBall(new Vector3(100, 20, 0));
-            ball.CollisionSphere.RigidBody.SetEnabled(true);
-            ball.CollisionSphere.RigidBody.Velocity = new Vector3(0, -250, 0);
+            GameFixture.Launch(ball, new Vector3(100, 20, 0), new Vector3(0, -250, 0));
             ball.Live = true;
             ball.LastThrownBy = red[0];
 
@@ -112,9 +110,7 @@ namespace DodgeThis.Tests
         {
             Start(1);
             Dodgeball ball = balls[2];
-            ball.MoveBall(new Vector3(100, 60, 100));
-            ball.CollisionSphere.RigidBody.SetEnabled(true);
-            ball.CollisionSphere.RigidBody.Velocity = new Vector3(0, 0, 1250);
+            GameFixture.Launch(ball, new Vector3(100, 60, 100), new Vector3(0, 0, 1250));
             game.Run(10);
             Assert.True(ball.CollisionSphere.RigidBody.Velocity.Z < 0);
             Assert.True(ball.Position.Z < 180);
@@ -124,8 +120,7 @@ namespace DodgeThis.Tests
         public void ADeadBallIsPickedUpByThePlayerWhoWalksIntoIt()
         {
             Start(1);
-            balls[0].MoveBall(new Vector3(200, 4, -100));
-            balls[0].CollisionSphere.RigidBody.SetEnabled(true);
+            GameFixture.Launch(balls[0], new Vector3(200, 4, -100), Vector3.Zero);
             game.Run(40, match, GameFixture.Pad(PlayerIndex.One, new GamePadState(new Vector2(0, 1), Vector2.Zero, 0f, 0f, new Buttons[0])));
             Assert.Same(balls[0], blue[0].CarriedBall);
             Assert.Same(blue[0], balls[0].CarriedBy);

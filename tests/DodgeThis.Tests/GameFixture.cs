@@ -134,6 +134,16 @@ namespace DodgeThis.Tests
             return Pad(pad, new GamePadState(Vector2.Zero, Vector2.Zero, 0, 0, buttons));
         }
 
+        /// <summary>
+        /// Puts a ball at position, switched on and moving at velocity.
+        /// </summary>
+        internal static void Launch(Dodgeball ball, Vector3 position, Vector3 velocity)
+        {
+            ball.MoveBall(position);
+            ball.CollisionSphere.RigidBody.SetEnabled(true);
+            ball.CollisionSphere.RigidBody.Velocity = velocity;
+        }
+
         public static T Get<T>(object owner, string field)
         {
             return (T)Field(owner, field).GetValue(owner);
