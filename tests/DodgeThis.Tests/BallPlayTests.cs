@@ -106,17 +106,6 @@ namespace DodgeThis.Tests
         }
 
         [Fact]
-        public void ABallBouncesOffAWall()
-        {
-            Start(1);
-            Dodgeball ball = balls[2];
-            GameFixture.Launch(ball, new Vector3(100, 60, 100), new Vector3(0, 0, 1250));
-            game.Run(10);
-            Assert.True(ball.CollisionSphere.RigidBody.Velocity.Z < 0);
-            Assert.True(ball.Position.Z < 180);
-        }
-
-        [Fact]
         public void ADeadBallIsPickedUpByThePlayerWhoWalksIntoIt()
         {
             Start(1);

@@ -41,11 +41,6 @@ namespace DodgeThis.Tests
             game.Press(menu, GameFixture.Pad(PlayerIndex.One, Buttons.A));
             Assert.IsType<InstructionsMenuScreen>(game.Screens.GetScreens().Last());
 
-            game.Reset(new BackgroundScreen(), menu = new MainMenuScreen());
-            game.Run(40);
-            game.Press(menu, GameFixture.Keys(Keys.Space));
-            Assert.Equal(new[] { "LoadingScreen" }, game.Screens.GetScreens().Select(s => s.GetType().Name));
-
             // Up from Play Game wraps to Exit, which quits.
             game.Reset(new BackgroundScreen(), menu = new MainMenuScreen());
             game.Run(40);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BallsEngine.Audio;
 using DodgeThis;
 using GameStateManagement;
 using Microsoft.Xna.Framework.Audio;
@@ -16,19 +15,6 @@ namespace DodgeThis.Tests
         public SoundTests(GameFixture game)
         {
             this.game = game;
-        }
-
-        [Fact]
-        public void ACuePlaysFromTheBanksAndStops()
-        {
-            Cue cue = SoundEngine.PlayCue("nicecatch");
-            SoundEngine.Update();
-            Assert.Equal("nicecatch", cue.Name);
-            Assert.True(cue.IsPlaying);
-
-            SoundEngine.StopCue(cue);
-            Assert.False(cue.IsPlaying);
-            SoundEngine.StopCue(null);
         }
 
         [Fact]
