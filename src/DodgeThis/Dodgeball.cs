@@ -178,9 +178,8 @@ namespace DodgeThis
             // Also set the velocity to zero.
             collisionSphere.RigidBody.Velocity = Vector3.Zero;
 
-            // The body is left disabled. It will not fall or collide until something enables it
-            // again.
-            collisionSphere.RigidBody.SetEnabled(false);
+            // The body is switched back on at its new place.
+            collisionSphere.RigidBody.SetEnabled(true);
         }
         #endregion
     }

@@ -144,9 +144,9 @@ namespace DodgeThis
 
             viewOne.Height = viewDefault.Height / 2;
             viewTwo.Height = viewDefault.Height / 2;
-            // The lower view starts one row below half height. The two views split the back buffer
-            // top and bottom.
-            viewTwo.Y = viewDefault.Height / 2 + 1;
+            // The lower view starts at half height. The two views split the back buffer top and
+            // bottom.
+            viewTwo.Y = viewDefault.Height / 2;
 
             cameraBlue.Viewport = viewOne;
             cameraRed.Viewport = viewTwo;
@@ -1407,8 +1407,6 @@ namespace DodgeThis
                             thrown = Vector3.Transform(Vector3.Forward, rotation) 
                                 + Vector3.Up / 10;
                         }
-                        // MoveBall leaves the body switched off; switch it on so the ball flies.
-                        ball.CollisionSphere.RigidBody.SetEnabled(true);
                         ball.Live = true;
                         ball.LastThrownBy = p;
                         // The impulse is thrown × (70 × charge + 3000). A zero-charge throw gets

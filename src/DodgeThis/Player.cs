@@ -512,10 +512,11 @@ namespace DodgeThis
             #endregion
             #endregion
 
-            // Only the two current controllers advance. The animator is updated after them so the
-            // bone poses reflect this frame's clip time.
+            // Only the current controllers advance, a clip both halves share once. The animator is
+            // updated after them so the bone poses reflect this frame's clip time.
             animations[currentUpperAnimation].Update(gameTime);
-            animations[currentLowerAnimation].Update(gameTime);
+            if (currentLowerAnimation != currentUpperAnimation)
+                animations[currentLowerAnimation].Update(gameTime);
             animator.Update(gameTime);
 
             // attach camera
@@ -617,10 +618,10 @@ namespace DodgeThis
             if (CarriedBall != null)
             {
                 // The carrier link is cleared on both sides. The body is moved to where the ball
-                // was last drawn, so it continues from the hand.
+                // was last drawn and switched back on, so it continues from the hand.
                 CarriedBall.CarriedBy = null;
                 CarriedBall.CollisionSphere.RigidBody.Position = CarriedBall.Position;
-                CarriedBall.CollisionSphere.RigidBody.SetEnabled(false);
+                CarriedBall.CollisionSphere.RigidBody.SetEnabled(true);
                 CarriedBall.Position = new Vector3(0, -10f, 0);
                 CarriedBall = null;
             }

@@ -113,6 +113,15 @@ namespace DodgeThis.Tests
             game.Run(40, match, GameFixture.Pad(PlayerIndex.One, new GamePadState(new Vector2(0, 1), Vector2.Zero, 0f, 0f, new Buttons[0])));
             Assert.Same(balls[0], blue[0].CarriedBall);
             Assert.Same(blue[0], balls[0].CarriedBy);
+
+            // Released 40 up, it drops from the hand once the player has stepped away.
+            blue[0].Position += new Vector3(0, 40, 0);
+            game.Run(1);
+            blue[0].ReleaseBall();
+            blue[0].Position += new Vector3(0, 0, 40);
+            game.Run(20);
+            Assert.Null(balls[0].CarriedBy);
+            Assert.True(balls[0].Position.Y < 20);
         }
     }
 }

@@ -135,12 +135,11 @@ namespace DodgeThis.Tests
         }
 
         /// <summary>
-        /// Puts a ball at position, switched on and moving at velocity.
+        /// Puts a ball at position, moving at velocity.
         /// </summary>
         internal static void Launch(Dodgeball ball, Vector3 position, Vector3 velocity)
         {
             ball.MoveBall(position);
-            ball.CollisionSphere.RigidBody.SetEnabled(true);
             ball.CollisionSphere.RigidBody.Velocity = velocity;
         }
 

@@ -6,6 +6,7 @@ using DodgeThis;
 using GameStateManagement;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -49,6 +50,11 @@ namespace DodgeThis.Tests
             GameplayState match = game.Top<GameplayState>();
             GameStartScreen countdown = game.Top<GameStartScreen>();
             Assert.NotNull(countdown);
+            // The two views split the back buffer, blue's on top.
+            Viewport upper = GameFixture.Get<Viewport>(match, "viewOne");
+            Viewport lower = GameFixture.Get<Viewport>(match, "viewTwo");
+            Assert.Equal(upper.Height, lower.Y);
+            Assert.True(lower.Bounds.Bottom <= game.Game.GraphicsDevice.PresentationParameters.BackBufferHeight);
 
             List<string> shown = new List<string>();
             for (int i = 0; i < 300; i++)
@@ -160,12 +166,11 @@ namespace DodgeThis.Tests
             Vector3 start = blue.Position;
 
             game.Run(1, match, Stick(new Vector2(-1, 0), Vector2.Zero, Buttons.X));
-            game.Run(10);
+            // The clip lasts 0.8 s at double speed, 24 frames, though both halves play it.
+            game.Run(20);
             Assert.True(blue.Dodging);
             Assert.Equal("dodgeLeft", blue.CurrentUpperAnimation);
-
-            // The clip lasts 0.8 s at double speed: the dodge is over well within 30 more frames.
-            game.Run(30);
+            game.Run(20);
             Assert.False(blue.Dodging);
             Assert.True(blue.Position.Z > start.Z);
         }
