@@ -288,7 +288,7 @@ namespace DodgeThis
                     if (!teamBlue[i].IsPlaying)
                     {
                         //add idle command
-                        teamBlue[i].Commands[0] = true;
+                        teamBlue[i].Commands[(int)CommandType.DoNothing] = true;
                     }
                 }
                 for (int i = 0; i < teamRed.Count; i++)
@@ -301,7 +301,7 @@ namespace DodgeThis
                     if (!teamRed[i].IsPlaying)
                     {
                         //add idle command
-                        teamRed[i].Commands[0] = true;
+                        teamRed[i].Commands[(int)CommandType.DoNothing] = true;
                     }
                 }
 
@@ -654,9 +654,6 @@ namespace DodgeThis
                 float yaw;
                 float pitch;
 
-                // Command slots used here and in UpdatePlayers: 0 idle; 1/2 walk/run forward; 3/4
-                // walk/run back; 5/6 walk/run left; 7/8 walk/run right; 9 dodge; 10 catch; 11
-                // block; 12 charge or throw; 18 previous player; 19 next player.
                 if (controlMode == ControlMode.KeyboardMouse)
                 {
                     yaw = input.CurrentMouseState.X - input.LastMouseState.X;
@@ -668,51 +665,51 @@ namespace DodgeThis
                     {
                         if (input.CurrentKeyboardState.IsKeyDown(Keys.LeftShift))
                         {
-                            controlledPlayers[i].Commands[1] = true;
+                            controlledPlayers[i].Commands[(int)CommandType.WalkForward] = true;
                         }
                         else
                         {
-                            controlledPlayers[i].Commands[2] = true;
+                            controlledPlayers[i].Commands[(int)CommandType.RunForward] = true;
                         }
                     }
                     if (input.CurrentKeyboardState.IsKeyDown(Keys.S))
                     {
                         if (input.CurrentKeyboardState.IsKeyDown(Keys.LeftShift))
                         {
-                            controlledPlayers[i].Commands[3] = true;
+                            controlledPlayers[i].Commands[(int)CommandType.WalkBackward] = true;
                         }
                         else
                         {
-                            controlledPlayers[i].Commands[4] = true;
+                            controlledPlayers[i].Commands[(int)CommandType.RunBackward] = true;
                         }
                     }
                     if (input.CurrentKeyboardState.IsKeyDown(Keys.A))
                     {
                         if (input.CurrentKeyboardState.IsKeyDown(Keys.LeftShift))
                         {
-                            controlledPlayers[i].Commands[5] = true;
+                            controlledPlayers[i].Commands[(int)CommandType.WalkLeft] = true;
                         }
                         else
                         {
-                            controlledPlayers[i].Commands[6] = true;
+                            controlledPlayers[i].Commands[(int)CommandType.RunLeft] = true;
                         }
                     }
                     if (input.CurrentKeyboardState.IsKeyDown(Keys.D))
                     {
                         if (input.CurrentKeyboardState.IsKeyDown(Keys.LeftShift))
                         {
-                            controlledPlayers[i].Commands[7] = true;
+                            controlledPlayers[i].Commands[(int)CommandType.WalkRight] = true;
                         }
                         else
                         {
-                            controlledPlayers[i].Commands[8] = true;
+                            controlledPlayers[i].Commands[(int)CommandType.RunRight] = true;
                         }
                     }
                     // Idle is set only when no key at all is down. This includes keys not used for
                     // movement.
                     if (input.CurrentKeyboardState.GetPressedKeys().Length == 0)
                     {
-                        controlledPlayers[i].Commands[0] = true;
+                        controlledPlayers[i].Commands[(int)CommandType.DoNothing] = true;
                     }
                     if (input.MouseRightClicked())
                     {
@@ -734,19 +731,19 @@ namespace DodgeThis
                     }
                     if (input.IsNewKeyPress(Keys.Q))
                     {
-                        controlledPlayers[i].Commands[18] = true;
+                        controlledPlayers[i].Commands[(int)CommandType.SwitchControlledPlayerLeft] = true;
                     }
                     if (input.IsNewKeyPress(Keys.E))
                     {
-                        controlledPlayers[i].Commands[19] = true;
+                        controlledPlayers[i].Commands[(int)CommandType.SwitchControlledPlayerRight] = true;
                     }
                     if (input.IsNewKeyPress(Keys.Space))
                     {
-                        controlledPlayers[i].Commands[9] = true;
+                        controlledPlayers[i].Commands[(int)CommandType.Dodge] = true;
                     }
                     if (input.CurrentMouseState.LeftButton == ButtonState.Pressed)
                     {
-                        controlledPlayers[i].Commands[12] = true;
+                        controlledPlayers[i].Commands[(int)CommandType.ChargeThrow] = true;
                     }
                     // The mouse is recentred every frame so the next frame's delta measures fresh
                     // movement only.
@@ -790,68 +787,68 @@ namespace DodgeThis
                     }
 
                     // The stick has a dead zone inside ±0.1. From 0.1 up to 0.7 the player walks,
-                    // and beyond 0.7 the player runs. Positive X maps to the right slots (7/8) and
-                    // negative X to the left slots (5/6).
+                    // and beyond 0.7 the player runs. Positive X maps to the right commands and
+                    // negative X to the left ones.
                     if (currentState.ThumbSticks.Left.Y >= 0.1 && currentState.ThumbSticks.Left.Y <= 0.7)
                     {
-                        controlledPlayers[i].Commands[1] = true;
+                        controlledPlayers[i].Commands[(int)CommandType.WalkForward] = true;
                     }
                     else if (currentState.ThumbSticks.Left.Y > 0.7)
                     {
-                        controlledPlayers[i].Commands[2] = true;
+                        controlledPlayers[i].Commands[(int)CommandType.RunForward] = true;
                     }
                     if (currentState.ThumbSticks.Left.Y <= -0.1 && currentState.ThumbSticks.Left.Y >= -0.7)
                     {
-                        controlledPlayers[i].Commands[3] = true;
+                        controlledPlayers[i].Commands[(int)CommandType.WalkBackward] = true;
                     }
                     else if (currentState.ThumbSticks.Left.Y < -0.7)
                     {
-                        controlledPlayers[i].Commands[4] = true;
+                        controlledPlayers[i].Commands[(int)CommandType.RunBackward] = true;
                     }
                     if (currentState.ThumbSticks.Left.X >= 0.1 && currentState.ThumbSticks.Left.X <= 0.7)
                     {
-                        controlledPlayers[i].Commands[7] = true;
+                        controlledPlayers[i].Commands[(int)CommandType.WalkRight] = true;
                     }
                     else if (currentState.ThumbSticks.Left.X > 0.7)
                     {
-                        controlledPlayers[i].Commands[8] = true;
+                        controlledPlayers[i].Commands[(int)CommandType.RunRight] = true;
                     }
                     if (currentState.ThumbSticks.Left.X <= -0.1 && currentState.ThumbSticks.Left.X >= -0.7)
                     {
-                        controlledPlayers[i].Commands[5] = true;
+                        controlledPlayers[i].Commands[(int)CommandType.WalkLeft] = true;
                     }
                     else if (currentState.ThumbSticks.Left.X < -0.7)
                     {
-                        controlledPlayers[i].Commands[6] = true;
+                        controlledPlayers[i].Commands[(int)CommandType.RunLeft] = true;
                     }
                     // Idle needs both axes inside the dead zone. A stick held exactly at ±0.1 on
                     // one axis still walks.
                     if (currentState.ThumbSticks.Left.X < 0.1 && currentState.ThumbSticks.Left.X > -0.1 &&
                         currentState.ThumbSticks.Left.Y < .1 && currentState.ThumbSticks.Left.Y > -0.1)
                     {
-                        controlledPlayers[i].Commands[0] = true;
+                        controlledPlayers[i].Commands[(int)CommandType.DoNothing] = true;
                     }
                     // Switching players fires on the press edge only, so holding a shoulder button
                     // moves by one player, not one per frame.
                     if (currentState.Buttons.LeftShoulder == ButtonState.Pressed &&
                         lastState.Buttons.LeftShoulder == ButtonState.Released)
                     {
-                        controlledPlayers[i].Commands[18] = true;
+                        controlledPlayers[i].Commands[(int)CommandType.SwitchControlledPlayerLeft] = true;
                     }
                     if (currentState.Buttons.RightShoulder == ButtonState.Pressed &&
                         lastState.Buttons.RightShoulder == ButtonState.Released)
                     {
-                        controlledPlayers[i].Commands[19] = true;
+                        controlledPlayers[i].Commands[(int)CommandType.SwitchControlledPlayerRight] = true;
                     }
                     if (currentState.Buttons.X == ButtonState.Pressed)
                     {
-                        controlledPlayers[i].Commands[9] = true;
+                        controlledPlayers[i].Commands[(int)CommandType.Dodge] = true;
                     }
                     // Charging is suppressed while blocking. Otherwise a held trigger would start
                     // a throw during a block.
                     if (currentState.Triggers.Right >= 0.5f && !controlledPlayers[i].IsBlocking)
                     {
-                        controlledPlayers[i].Commands[12] = true;
+                        controlledPlayers[i].Commands[(int)CommandType.ChargeThrow] = true;
                     }
                     // A catch needs empty hands, a fresh B press and CanCatch. Holding B does not
                     // retry the catch.
@@ -860,7 +857,7 @@ namespace DodgeThis
                     {
                         if (lastState.Buttons.B == ButtonState.Released && controlledPlayers[i].CanCatch)
                         {
-                            controlledPlayers[i].Commands[10] = true;
+                            controlledPlayers[i].Commands[(int)CommandType.Catch] = true;
                         }
                     }
                     // A block needs a carried ball and no charge in progress. The else branch
@@ -870,7 +867,7 @@ namespace DodgeThis
                         controlledPlayers[i].CarriedBall != null &&
                         controlledPlayers[i].Charge == 0.0f)
                     {
-                        controlledPlayers[i].Commands[11] = true;
+                        controlledPlayers[i].Commands[(int)CommandType.Block] = true;
                         controlledPlayers[i].IsBlocking = true;
                     }
                     else
@@ -1197,7 +1194,7 @@ namespace DodgeThis
             //we can't do anything while we're dodging or catching
             if (!p.Dodging && !p.IsCatching && !p.IsBlocking)
             {
-                if (p.Commands[1] == true)
+                if (p.Commands[(int)CommandType.WalkForward] == true)
                 {
                     Vector3 newPosition = p.Position + Vector3.Transform(Vector3.Forward,
                         rotation) * cameraWalkSpeed * gameTime.ElapsedGameTime.Milliseconds;
@@ -1210,7 +1207,7 @@ namespace DodgeThis
                         p.UpperAnimationState = UpperAnimationState.ready;
                     }
                 }
-                if (p.Commands[3] == true)
+                if (p.Commands[(int)CommandType.WalkBackward] == true)
                 {
                     Vector3 newPosition = p.Position + Vector3.Transform(-Vector3.Forward,
                         rotation) * cameraWalkSpeed * gameTime.ElapsedGameTime.Milliseconds;
@@ -1221,7 +1218,7 @@ namespace DodgeThis
                         p.UpperAnimationState = UpperAnimationState.ready;
                     }
                 }
-                if (p.Commands[5] == true)
+                if (p.Commands[(int)CommandType.WalkLeft] == true)
                 {
                     Vector3 newPosition = p.Position + Vector3.Transform(-Vector3.Right,
                         rotation) * cameraWalkSpeed * gameTime.ElapsedGameTime.Milliseconds;
@@ -1232,7 +1229,7 @@ namespace DodgeThis
                         p.UpperAnimationState = UpperAnimationState.ready;
                     }
                 }
-                if (p.Commands[7] == true)
+                if (p.Commands[(int)CommandType.WalkRight] == true)
                 {
                     Vector3 newPosition = p.Position + Vector3.Transform(Vector3.Right,
                         rotation) * cameraWalkSpeed * gameTime.ElapsedGameTime.Milliseconds;
@@ -1243,7 +1240,7 @@ namespace DodgeThis
                         p.UpperAnimationState = UpperAnimationState.ready;
                     }
                 }
-                if (p.Commands[2] == true)
+                if (p.Commands[(int)CommandType.RunForward] == true)
                 {
                     Vector3 newPosition = p.Position + Vector3.Transform(Vector3.Forward,
                         rotation) * cameraRunSpeed * gameTime.ElapsedGameTime.Milliseconds;
@@ -1254,7 +1251,7 @@ namespace DodgeThis
                         p.UpperAnimationState = UpperAnimationState.ready;
                     }
                 }
-                if (p.Commands[4] == true)
+                if (p.Commands[(int)CommandType.RunBackward] == true)
                 {
                     Vector3 newPosition = p.Position + Vector3.Transform(-Vector3.Forward,
                         rotation) * cameraRunSpeed * gameTime.ElapsedGameTime.Milliseconds;
@@ -1265,7 +1262,7 @@ namespace DodgeThis
                         p.UpperAnimationState = UpperAnimationState.ready;
                     }
                 }
-                if (p.Commands[6] == true)
+                if (p.Commands[(int)CommandType.RunLeft] == true)
                 {
                     Vector3 newPosition = p.Position + Vector3.Transform(-Vector3.Right,
                         rotation) * cameraRunSpeed * gameTime.ElapsedGameTime.Milliseconds;
@@ -1276,7 +1273,7 @@ namespace DodgeThis
                         p.UpperAnimationState = UpperAnimationState.ready;
                     }
                 }
-                if (p.Commands[8] == true)
+                if (p.Commands[(int)CommandType.RunRight] == true)
                 {
                     Vector3 newPosition = p.Position + Vector3.Transform(Vector3.Right,
                         rotation) * cameraRunSpeed * gameTime.ElapsedGameTime.Milliseconds;
@@ -1287,7 +1284,7 @@ namespace DodgeThis
                         p.UpperAnimationState = UpperAnimationState.ready;
                     }
                 }
-                if (p.Commands[0] == true)
+                if (p.Commands[(int)CommandType.DoNothing] == true)
                 {
                     //we're idle, so play the idle animation
                     p.LowerAnimationState = LowerAnimationState.idle;
@@ -1295,22 +1292,22 @@ namespace DodgeThis
                 }
                 // A dodge needs a sideways command in the same frame and no throw charge. Dodge
                 // with no direction does nothing.
-                if (p.Commands[9] == true && p.Commands[12] == false)
+                if (p.Commands[(int)CommandType.Dodge] == true && p.Commands[(int)CommandType.ChargeThrow] == false)
                 {
-                    if (p.Commands[6] == true || p.Commands[5] == true)
+                    if (p.Commands[(int)CommandType.RunLeft] == true || p.Commands[(int)CommandType.WalkLeft] == true)
                     {
                         p.Dodging = true;
                         p.UpperAnimationState = UpperAnimationState.dodgeLeft;
                         p.LowerAnimationState = LowerAnimationState.dodgeLeft;
                     }
-                    else if (p.Commands[8] == true || p.Commands[7] == true)
+                    else if (p.Commands[(int)CommandType.RunRight] == true || p.Commands[(int)CommandType.WalkRight] == true)
                     {
                         p.Dodging = true;
                         p.UpperAnimationState = UpperAnimationState.dodgeRight;
                         p.LowerAnimationState = LowerAnimationState.dodgeRight;
                     }
                 }
-                if (p.Commands[10] == true)
+                if (p.Commands[(int)CommandType.Catch] == true)
                 {
                     p.UpperAnimationState = UpperAnimationState.catchBall;
                     p.LowerAnimationState = LowerAnimationState.catchBall;
@@ -1349,7 +1346,7 @@ namespace DodgeThis
             }
             else if (!p.IsCatching && p.IsBlocking)
             {
-                if (p.Commands[11] == true)
+                if (p.Commands[(int)CommandType.Block] == true)
                 {
                     p.UpperAnimationState = UpperAnimationState.blockBall;
                     p.LowerAnimationState = LowerAnimationState.blockBall;
@@ -1357,14 +1354,14 @@ namespace DodgeThis
             }
 
             // This part is up here so we don't have to wait for the throw animation to switch
-            if (p.Commands[18] == true)
+            if (p.Commands[(int)CommandType.SwitchControlledPlayerLeft] == true)
             {
                 Camera prevCam = p.AttachedCamera;
                 p.DetachCamera();
                 Player newPlayer = ControlPreviousPlayer(p);
                 newPlayer.AttachCamera(prevCam);
             }
-            if (p.Commands[19] == true)
+            if (p.Commands[(int)CommandType.SwitchControlledPlayerRight] == true)
             {
                 Camera prevCam = p.AttachedCamera;
                 p.DetachCamera();
@@ -1375,7 +1372,7 @@ namespace DodgeThis
             //if we're carrying a ball, we should be trying to throw it
             if (p.CarriedBall != null)
             {
-                if (p.Commands[12] == true)
+                if (p.Commands[(int)CommandType.ChargeThrow] == true)
                 {
                     p.StartCharge();
                     p.UpperAnimationState = UpperAnimationState.chargeThrow;

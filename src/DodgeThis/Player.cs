@@ -133,7 +133,7 @@ namespace DodgeThis
             upperState = UpperAnimationState.idle;
 
             headOffset = new Vector3(0, 50, 0);
-            Commands = new bool[20];
+            Commands = new bool[(int)CommandType.LastMember];
 
             upperHalfBones = new List<BonePose>();
             // The hand bone is looked up only inside the upper range. If no bone there is named
