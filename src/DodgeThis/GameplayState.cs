@@ -716,17 +716,17 @@ namespace DodgeThis
                         if (smarts[i].AImode == Mode.Attack)
                         {
                             smarts[i].SetBalanced();
-                            huds[i].mode = 1;
+                            huds[i].mode = (int)Mode.Balanced;
                         }
                         else if (smarts[i].AImode == Mode.Balanced)
                         {
                             smarts[i].SetDefend();
-                            huds[i].mode = 2;
+                            huds[i].mode = (int)Mode.Defend;
                         }
                         else if (smarts[i].AImode == Mode.Defend)
                         {
                             smarts[i].SetAttack();
-                            huds[i].mode = 0;
+                            huds[i].mode = (int)Mode.Attack;
                         }
                     }
                     if (input.IsNewKeyPress(Keys.Q))
@@ -883,17 +883,17 @@ namespace DodgeThis
                         if (smarts[i].AImode == Mode.Attack)
                         {
                             smarts[i].SetBalanced();
-                            huds[i].mode = 1;
+                            huds[i].mode = (int)Mode.Balanced;
                         }
                         else if (smarts[i].AImode == Mode.Balanced)
                         {
                             smarts[i].SetDefend();
-                            huds[i].mode = 2;
+                            huds[i].mode = (int)Mode.Defend;
                         }
                         else if (smarts[i].AImode == Mode.Defend)
                         {
                             smarts[i].SetAttack();
-                            huds[i].mode = 0;
+                            huds[i].mode = (int)Mode.Attack;
                         }
                         if (i == 0)
                         {

@@ -61,9 +61,8 @@ namespace DodgeThis
 
         public HUD()
         {
-            // 0 is attack, 1 balanced, 2 defend. Any other value draws the "AI Mode:" label with
-            // no action text.
-            mode = 1;
+            // A value outside Mode draws the "AI Mode:" label with no action text.
+            mode = (int)Mode.Balanced;
             options = new Options();
             options.Load();
 
@@ -165,15 +164,15 @@ namespace DodgeThis
 
             // One fifteenth of the viewport height below the label. For example, 720 gives y = 48.
             action.Position = new Vector2(port.Width * 0.875f, port.Height / 15f);
-            if (mode == 0)
+            if (mode == (int)Mode.Attack)
             {
                 action.Render2D("Attack!", gameTime);
             }
-            else if (mode == 1)
+            else if (mode == (int)Mode.Balanced)
             {
                 action.Render2D("Balanced!", gameTime);
             }
-            else if (mode == 2)
+            else if (mode == (int)Mode.Defend)
             {
                 action.Render2D("Defend!", gameTime);
             }
