@@ -138,11 +138,11 @@ namespace DodgeThis
             if (CarriedBy == null)
             {
                 //set it equal to the rigidBody
-                position = (Vector3)(collisionSphere.RigidBody.Position - new Vector3(0, 4, 0));
+                position = collisionSphere.RigidBody.Position - new Vector3(0, 4, 0);
                 // Rotation X, Y and Z are copied straight into yaw, pitch and roll, in that order.
-                yaw = (float)collisionSphere.RigidBody.Rotation.X;
-                pitch = (float)collisionSphere.RigidBody.Rotation.Y;
-                roll = (float)collisionSphere.RigidBody.Rotation.Z;
+                yaw = collisionSphere.RigidBody.Rotation.X;
+                pitch = collisionSphere.RigidBody.Rotation.Y;
+                roll = collisionSphere.RigidBody.Rotation.Z;
             }
             else
             {

@@ -160,7 +160,7 @@ namespace DodgeThis
             // screen with alpha 255 draws at 204, so the game behind stays faintly visible.
             ScreenManager.SpriteBatch.Draw(background, 
                 new Rectangle(0, 0, GraphicsEngine.Width, GraphicsEngine.Height), 
-                new Color((byte)255, (byte)255, (byte)255, (byte)color));
+                new Color(255, 255, 255, color));
 
             ScreenManager.SpriteBatch.End();
 

@@ -35,7 +35,7 @@ namespace GameStateManagement
         /// </summary>
         public GameStartScreen()
         {
-            base.IsPopup = true;
+            IsPopup = true;
             sinceLastNumber = TimeSpan.Zero;
 
             countdown = new Sprite();

@@ -40,9 +40,9 @@ namespace GameStateManagement
         {
             // Two lines of usage help are always appended below the caller's message.
             this.message = message + "\n" + "A button, Space, Enter = ok" + "\n" + "B button, Esc = cancel";
-            base.IsPopup = true;
-            base.TransitionOnTime = TimeSpan.FromSeconds(0.2);
-            base.TransitionOffTime = TimeSpan.FromSeconds(0.2);
+            IsPopup = true;
+            TransitionOnTime = TimeSpan.FromSeconds(0.2);
+            TransitionOffTime = TimeSpan.FromSeconds(0.2);
         }
 
         
