@@ -368,9 +368,9 @@ namespace DodgeThis
                             // A live ball must have been live for at least 250 ms before a wall or
                             // floor contact kills it. Without this, a freshly thrown ball that
                             // touches a surface right away would go dead at once.
-                            TimeSpan spin = new TimeSpan(0, 0, 0, 0, 250);
+                            TimeSpan minTimeLive = new TimeSpan(0, 0, 0, 0, 250);
 
-                            if (d.Live && (d.TimeLive >= spin))
+                            if (d.Live && (d.TimeLive >= minTimeLive))
                             {
                                 d.Live = false;
                             }
