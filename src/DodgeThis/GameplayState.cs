@@ -650,7 +650,6 @@ namespace DodgeThis
                     return;
                 }
 
-                Matrix rotation = Matrix.CreateRotationY(cameras[i].Yaw);
                 float yaw;
                 float pitch;
 
